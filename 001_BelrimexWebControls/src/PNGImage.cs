@@ -8,7 +8,7 @@ using System.Web.UI.WebControls;
 
 namespace Belrimex.WebControls
 {
-	[DefaultProperty("Image"), ToolboxData("<{0}:PNGImage runat=server></{0}:PNGImage>"), Designer(typeof(Belrimex.WebControls.PNGImageDesigner))] 
+	[DefaultProperty("Image"), ToolboxData("<{0}:PNGImageOld runat=server></{0}:PNGImageOld>"), Designer(typeof(Belrimex.WebControls.PNGImageDesignerOld))] 
 	public class PNGImageOld : System.Web.UI.WebControls.Image
 	{
 		/// <summary>
@@ -207,7 +207,7 @@ namespace Belrimex.WebControls
 		{
 			// In the design view the standard PNG output is forced instead of detecting the type
 			// from a request.
-			PNGImage img=(PNGImage)this.Component;
+			PNGImageOld img=(PNGImageOld)this.Component;
 			if (img!=null)
 				img.setBrowserType(0);
 			return base.GetDesignTimeHtml ();
