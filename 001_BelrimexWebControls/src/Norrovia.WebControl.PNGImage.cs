@@ -205,7 +205,8 @@ namespace Belrimex.WebControls
 			System.Collections.IEnumerator attrKeys = this.Attributes.Keys.GetEnumerator();
 			while (attrKeys.MoveNext())
 			{
-				output.WriteAttribute((string)attrKeys.Current,(string)this.Attributes[(string)attrKeys.Current]);
+				if ((string)attrKeys.Current != "style")
+					output.WriteAttribute((string)attrKeys.Current,(string)this.Attributes[(string)attrKeys.Current]);
 			}
 		}
 
