@@ -12,6 +12,12 @@ namespace Belrimex.WebControls.Tests
 	/// </summary>
 	static class PageHost
 	{
+		/// <summary>The application's virtual path, "/", which ASP.NET's host gives the app domain.</summary>
+		static PageHost()
+		{
+			System.AppDomain.CurrentDomain.SetData(".appVPath", "/");
+		}
+
 		/// <summary>The response's img tag, HTML-decoded.</summary>
 		public static string ImgTag(Control control, string browser, string version)
 		{
@@ -26,7 +32,7 @@ namespace Belrimex.WebControls.Tests
 				}
 			};
 			var response = new StringWriter();
-			var page = new Page();
+			var page = new Page { AppRelativeVirtualPath = "~/Default.aspx" };
 			page.Controls.Add(control);
 			page.ProcessRequest(new HttpContext(request, new HttpResponse(response)));
 			return HttpUtility.HtmlDecode(Regex.Match(response.ToString(), "<img[^>]*>").Value);

@@ -66,6 +66,8 @@ namespace Belrimex.WebControls
 		/// </summary>
 		protected override void Render(HtmlTextWriter output)
 		{
+			// styles is a field, so empty it of an earlier Render's declarations
+			styles.Length = 0;
 			output.WriteBeginTag("img");
 			RenderBasicAttributes(output);
 
@@ -97,7 +99,7 @@ namespace Belrimex.WebControls
 		{
 			RenderBorderBackground(output);
 			RenderAdditionalStyles(output);
-			output.WriteAttribute("src",ImageUrl);
+			output.WriteAttribute("src",ResolveClientUrl(ImageUrl));
 			OutputDimensions(output);
 		}
 
@@ -112,13 +114,13 @@ namespace Belrimex.WebControls
 			RenderAdditionalStyles(output);
 			if ((this.Width == Unit.Empty) & (this.Height == Unit.Empty))
 			{
-				this.AddStyle("FILTER","progid:DXImageTransform.Microsoft.AlphaImageLoader(src='"+ImageUrl+"', sizingMethod='image')");
+				this.AddStyle("FILTER","progid:DXImageTransform.Microsoft.AlphaImageLoader(src='"+ResolveClientUrl(ImageUrl)+"', sizingMethod='image')");
 				output.WriteAttribute("Width","1");
 				output.WriteAttribute("Height","1");
 			}
 			else
 			{
-				this.AddStyle("FILTER","progid:DXImageTransform.Microsoft.AlphaImageLoader(src='"+ImageUrl+"', sizingMethod='scale')");
+				this.AddStyle("FILTER","progid:DXImageTransform.Microsoft.AlphaImageLoader(src='"+ResolveClientUrl(ImageUrl)+"', sizingMethod='scale')");
 				output.WriteAttribute("Width",this.Width.ToString());
 				output.WriteAttribute("Height",this.Height.ToString());
 			}
@@ -131,14 +133,15 @@ namespace Belrimex.WebControls
 		}
 
 		/// <summary>
-		/// Uses the HTML border attribute instead of CSS border and background styles.
+		/// Uses the HTML border attribute instead of CSS border and background styles. With no
+		/// AlternateImageURL set, downlevel browsers get the PNG itself.
 		/// </summary>
 		private void OutputDownlevelHTML(HtmlTextWriter output)
 		{
-			if (ImageUrl.EndsWith(".png"))
-				output.WriteAttribute("src",AlternateImageURL);
+			if (ImageUrl.EndsWith(".png") && AlternateImageURL != null)
+				output.WriteAttribute("src",ResolveClientUrl(AlternateImageURL));
 			else
-				output.WriteAttribute("src",ImageUrl);
+				output.WriteAttribute("src",ResolveClientUrl(ImageUrl));
 
 			if (this.BorderWidth != Unit.Empty)
 				output.WriteAttribute("Border",this.BorderWidth.ToString());
@@ -172,15 +175,15 @@ namespace Belrimex.WebControls
 		}
 
 		/// <summary>
-		/// Writes only the number, so a Width of 120px is written as 120.
+		/// Writes only the number, so a Width of 120px is written as 120; a percentage keeps its sign.
 		/// </summary>
 		private void OutputDimensions(HtmlTextWriter output)
 		{
 			if (this.Width != Unit.Empty)
-				output.WriteAttribute("Width",this.Width.Value.ToString());
+				output.WriteAttribute("Width",this.Width.Type == UnitType.Percentage ? this.Width.ToString() : this.Width.Value.ToString());
 
 			if (this.Height != Unit.Empty)
-				output.WriteAttribute("Height",this.Height.Value.ToString());
+				output.WriteAttribute("Height",this.Height.Type == UnitType.Percentage ? this.Height.ToString() : this.Height.Value.ToString());
 		}
 
 

@@ -73,7 +73,8 @@ namespace Belrimex.WebControls
 					}
 				case 2:
 					{
-						output.AddAttribute("src",(string)ViewState["AlternateImageURL"]);
+						if (ViewState["AlternateImageURL"]!=null)
+							output.AddAttribute("src",ResolveClientUrl((string)ViewState["AlternateImageURL"]));
 						base.Render(output);		
 						break;
 					}
@@ -102,10 +103,10 @@ namespace Belrimex.WebControls
 			{
 				output.AddAttribute("Width","1");
 				output.AddAttribute("Height","1");
-				output.AddStyleAttribute("FILTER", "progid:DXImageTransform.Microsoft.AlphaImageLoader(src='" + this.ImageUrl + "', sizingMethod='image')");
+				output.AddStyleAttribute("FILTER", "progid:DXImageTransform.Microsoft.AlphaImageLoader(src='" + ResolveClientUrl(this.ImageUrl) + "', sizingMethod='image')");
 			}
 			else
-				output.AddStyleAttribute("FILTER", "progid:DXImageTransform.Microsoft.AlphaImageLoader(src='" + this.ImageUrl + "', sizingMethod='scale')");
+				output.AddStyleAttribute("FILTER", "progid:DXImageTransform.Microsoft.AlphaImageLoader(src='" + ResolveClientUrl(this.ImageUrl) + "', sizingMethod='scale')");
 			
 			// The real URL is swapped for the spacer only while rendering, then restored so
 			// ImageUrl keeps its value.
@@ -126,14 +127,14 @@ namespace Belrimex.WebControls
 			output.AddAttribute(HtmlTextWriterAttribute.Class, this.CssClass);
 
 			if (this.ImageUrl!="")
-				output.AddAttribute(HtmlTextWriterAttribute.Src, this.ImageUrl);
+				output.AddAttribute(HtmlTextWriterAttribute.Src, ResolveClientUrl(this.ImageUrl));
 
 			output.AddAttribute(HtmlTextWriterAttribute.Alt, this.AlternateText);
 
 			if (this.ImageAlign!=System.Web.UI.WebControls.ImageAlign.NotSet)
 				output.AddAttribute(HtmlTextWriterAttribute.Align, Enum.Format(typeof(ImageAlign), this.ImageAlign, "g"));
 
-			if (this.BorderWidth.IsEmpty)
+			if (!this.BorderWidth.IsEmpty)
 			{
 				if (BrowserType==0)
 					output.AddStyleAttribute(HtmlTextWriterStyle.BorderWidth, this.BorderWidth.ToString());

@@ -88,7 +88,9 @@ namespace Belrimex.WebControls
 
 		protected override void Render(HtmlTextWriter output)
 		{
-			
+			// styles is a field, so empty it of an earlier Render's declarations
+			styles.Length = 0;
+
 			// start the IMG element                                      
 			output.WriteBeginTag("img"); 
 			
@@ -139,7 +141,7 @@ namespace Belrimex.WebControls
 			RenderAdditionalStyles(output);
 
 			// render if we have dimensions
-			output.WriteAttribute("src",this.ImageUrl);
+			output.WriteAttribute("src",ResolveClientUrl(this.ImageUrl));
 			OutputDimensions(output);	
 		}
 
@@ -155,14 +157,14 @@ namespace Belrimex.WebControls
 			if(Width == System.Web.UI.WebControls.Unit.Empty &
 					Height == System.Web.UI.WebControls.Unit.Empty)
 			{
-				AddStyle("FILTER", "progid:DXImageTransform.Microsoft.AlphaImageLoader(src='" + ImageUrl + "', sizingMethod='image')");
+				AddStyle("FILTER", "progid:DXImageTransform.Microsoft.AlphaImageLoader(src='" + ResolveClientUrl(ImageUrl) + "', sizingMethod='image')");
 				
 				output.WriteAttribute("width","1");
 				output.WriteAttribute("height","1");
 			}
 			else //scale
 			{
-				AddStyle("FILTER", "progid:DXImageTransform.Microsoft.AlphaImageLoader(src='" + ImageUrl + "', sizingMethod='scale')");
+				AddStyle("FILTER", "progid:DXImageTransform.Microsoft.AlphaImageLoader(src='" + ResolveClientUrl(ImageUrl) + "', sizingMethod='scale')");
 
 				output.WriteAttribute("width",outputAttribute(Width));
 				output.WriteAttribute("height",outputAttribute(Height));
@@ -186,16 +188,16 @@ namespace Belrimex.WebControls
 				// With no alternate set, downlevel browsers still get the PNG itself.
 				if( AlternateImageURL == null)
 				{
-					output.WriteAttribute("src",this.ImageUrl);
+					output.WriteAttribute("src",ResolveClientUrl(this.ImageUrl));
 				}
 				else
 				{
-					output.WriteAttribute("src",AlternateImageURL);
+					output.WriteAttribute("src",ResolveClientUrl(AlternateImageURL));
 				}
 			}
 			else // just render the image
 			{
-				output.WriteAttribute("src",this.ImageUrl);
+				output.WriteAttribute("src",ResolveClientUrl(this.ImageUrl));
 			}
 		
 			if(this.BorderWidth != Unit.Empty)
@@ -330,7 +332,7 @@ namespace Belrimex.WebControls
 			{
 				// Version "5.5" gives major 5 and minor 5, which needs the filter. "5.01" gives
 				// minor 1, which is NotSupported. A part that is not a number makes int.Parse
-				// throw, and the result stays Supported.
+				// throw, and the result stays Supported with the author's alt text kept.
 				string[] a = browser.Version.Split('.');
 
 				int BrowserMajor = 0;
@@ -369,9 +371,8 @@ namespace Belrimex.WebControls
 					retVal = PngSupport.NotSupported;
 				}
 			}
-		catch(Exception ex)
+		catch(Exception)
 		{
-			AlternateText = ex.Message;
 		}
 			return retVal;
 		}

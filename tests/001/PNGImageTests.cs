@@ -44,6 +44,10 @@ namespace Belrimex.WebControls.Tests
 
 			Assert.Equal("<img ID=\"logo\" Alt=\"\" src=\"logo.gif\" Border=\"2px\" Width=\"120\" Height=\"60\">",
 				PageHost.ImgTag(Logo(), "IE", "5.01"));
+
+			image = Logo();
+			image.ImageUrl = "~/logo.png";
+			Assert.Equal("logo.png", PageHost.Attr(PageHost.ImgTag(image, "Firefox", "120.0"), "src"));
 		}
 
 		[Fact]
@@ -60,6 +64,8 @@ namespace Belrimex.WebControls.Tests
 
 			tag = PageHost.ImgTag(new PNGImageOld { ImageUrl = "logo.png", AlternateImageURL = "logo.gif" }, "IE", "5.01");
 			Assert.Equal("logo.gif", PageHost.Attr(tag, "src"));
+
+			Assert.Equal("logo.png", PageHost.Attr(PageHost.ImgTag(new PNGImageOld { ImageUrl = "~/logo.png" }, "Firefox", "120.0"), "src"));
 		}
 
 		[Theory]

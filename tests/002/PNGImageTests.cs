@@ -26,6 +26,10 @@ namespace Belrimex.WebControls.Tests
 
 			Assert.Equal("<img id=\"logo\" alt=\"\" src=\"logo.gif\" width=\"120\" height=\"60\" />",
 				PageHost.ImgTag(Logo(), "IE", "5.01"));
+
+			image = Logo();
+			image.ImageUrl = "~/logo.png";
+			Assert.Equal("logo.png", PageHost.Attr(PageHost.ImgTag(image, "Firefox", "120.0"), "src"));
 		}
 
 		[Theory]
@@ -70,11 +74,11 @@ namespace Belrimex.WebControls.Tests
 		}
 
 		[Fact]
-		public void UnparsableVersion_IsSupported_WithTheErrorAsAlt()
+		public void UnparsableVersion_IsSupported_AndKeepsTheAlt()
 		{
-			string tag = PageHost.ImgTag(new PNGImage { ImageUrl = "logo.png" }, "IE", "x.y");
+			string tag = PageHost.ImgTag(new PNGImage { ImageUrl = "logo.png", AlternateText = "Logo" }, "IE", "x.y");
 			Assert.Equal("logo.png", PageHost.Attr(tag, "src"));
-			Assert.NotEmpty(PageHost.Attr(tag, "alt"));
+			Assert.Equal("Logo", PageHost.Attr(tag, "alt"));
 		}
 	}
 }
