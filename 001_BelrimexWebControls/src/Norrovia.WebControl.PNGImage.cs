@@ -170,7 +170,7 @@ namespace Belrimex.WebControls
 			System.Collections.IEnumerator keys = this.Style.Keys.GetEnumerator();
 			while  (keys.MoveNext())
 			{
-				AddStyle((string)keys.Current,(string)this.Style[(string)keys.Current]);
+				AddStyle((string)keys.Current,this.Style[(string)keys.Current]);
 			}
 		}
 
@@ -209,7 +209,7 @@ namespace Belrimex.WebControls
 			while (attrKeys.MoveNext())
 			{
 				if ((string)attrKeys.Current != "style")
-					output.WriteAttribute((string)attrKeys.Current,(string)this.Attributes[(string)attrKeys.Current]);
+					output.WriteAttribute((string)attrKeys.Current,this.Attributes[(string)attrKeys.Current]);
 			}
 		}
 
@@ -217,7 +217,6 @@ namespace Belrimex.WebControls
 		{
 			
 			HttpBrowserCapabilities bc = this.Context.Request.Browser;
-			int retVal = 0;
 
 			// InvariantCulture makes "5.5" parse the same whatever the server culture. IE 5.5 or
 			// later returns 1, older IE and Netscape 4 or earlier return 2, and everything else
@@ -231,7 +230,7 @@ namespace Belrimex.WebControls
 			if ((bc.Browser.ToLower() == "ie") & (decimal.Parse(bc.Version, CultureInfo.InvariantCulture) < 5.5m ))
 				return 2;
 
-			return retVal;
+			return 0;
 		}
 
 		public void setBrowserType(int typeCode)

@@ -180,7 +180,6 @@ namespace Belrimex.WebControls
 		private int getBrowserType()
 		{
 			HttpBrowserCapabilities caps=this.Context.Request.Browser;
-			int result=0;
 
 			// Parsing with the invariant culture reads "5.5" the same way whatever the server
 			// culture is.
@@ -194,7 +193,7 @@ namespace Belrimex.WebControls
 				// IE older than 5.5
 				return 2;
 
-			return result;
+			return 0;
 		}
 
 		public void setBrowserType(int typeCode)

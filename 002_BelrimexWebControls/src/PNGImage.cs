@@ -171,7 +171,7 @@ namespace Belrimex.WebControls
 			}				
 			
 			// render src with dummy image
-			if((string)ViewState["ImageSpacerURL"] == null)
+			if(ViewState["ImageSpacerURL"] == null)
 			{
 				ViewState["ImageSpacerURL"] = "spacer.gif";
 			}
