@@ -333,19 +333,19 @@ namespace Belrimex.WebControls
 				// Version "5.5" gives major 5 and minor 5, which needs the filter. "5.01" gives
 				// minor 1, which is NotSupported. A part that is not a number makes int.Parse
 				// throw, and the result stays Supported with the author's alt text kept.
-				string[] a = browser.Version.Split('.');
+				string[] versionParts = browser.Version.Split('.');
 
 				int BrowserMajor = 0;
 				int BrowserMinor = 0;
 
-				if (a.Length > 0)
+				if (versionParts.Length > 0)
 				{
-					BrowserMajor = int.Parse(a[0]);
+					BrowserMajor = int.Parse(versionParts[0]);
 				}
 					
-				if (a.Length > 1)
+				if (versionParts.Length > 1)
 				{
-					BrowserMinor = int.Parse(a[1]);
+					BrowserMinor = int.Parse(versionParts[1]);
 				}
 
 				//compares browser type and version info and sets pngSupport
